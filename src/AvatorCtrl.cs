@@ -137,6 +137,7 @@ public class AvatorCtrl : MonoBehaviour
 
 		public void GSIAPIbutton ()
 		{
+				StopAllCoroutines ();
 				StartCoroutine (GSIaccess ());
 		}
 

@@ -109,13 +109,14 @@ namespace UnityEngine
 		internal bool started;
 		public void StartCoroutine (IEnumerator routine)
 		{
-			if (routine.MoveNext ()) PlayerLoop.coroutines.Add (routine);
+			if (routine.MoveNext ()) PlayerLoop.coroutines.Add ((this, routine));
 		}
+		public void StopAllCoroutines () => PlayerLoop.coroutines.RemoveAll (c => c.owner == this);
 	}
 
 	public static class PlayerLoop
 	{
-		internal static List<IEnumerator> coroutines = new List<IEnumerator> ();
+		internal static List<(MonoBehaviour owner, IEnumerator routine)> coroutines = new List<(MonoBehaviour, IEnumerator)> ();
 		public static bool Busy => coroutines.Count > 0;
 
 		public static void Clear () { GameObject.scene.Clear (); coroutines.Clear (); }
@@ -128,8 +129,8 @@ namespace UnityEngine
 				b.started = true;
 				GameObject.Call (b, "Update");
 			}
-			foreach (IEnumerator c in coroutines.ToList ())
-				if (!(c.Current is WWW w && !w.isDone) && !c.MoveNext ()) coroutines.Remove (c);
+			foreach (var c in coroutines.ToList ())
+				if (!(c.routine.Current is WWW w && !w.isDone) && !c.routine.MoveNext ()) coroutines.Remove (c);
 			Input.key = KeyCode.None;
 		}
 	}
