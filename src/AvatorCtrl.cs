@@ -53,8 +53,7 @@ public class AvatorCtrl : MonoBehaviour
 				// Each frame closes deltaTime*3 of the remaining gap. Vector3 inequality is
 				// approximate, so the move stops once close.
 				if (transform.position != targetPosition) {
-						Vector3 newPos = Vector3.Lerp (transform.position, targetPosition, Time.deltaTime * 3);
-						transform.position = newPos;
+						transform.position = Vector3.Lerp (transform.position, targetPosition, Time.deltaTime * 3);
 				}
 
 				// After a tap on the marker turns its collider off, hide it once the camera is
@@ -64,8 +63,7 @@ public class AvatorCtrl : MonoBehaviour
 				}
 
 				// The label sits 0.3 above the marker, projected to screen pixels.
-				Vector3 tempLatLong = mainCamera.GetComponent<Camera> ().WorldToScreenPoint (transform.position + new Vector3 (0, 0.3f, 0));
-				latlongText.position = tempLatLong;
+				latlongText.position = mainCamera.GetComponent<Camera> ().WorldToScreenPoint (transform.position + new Vector3 (0, 0.3f, 0));
 		}
 
 		void SetTargetPosition (Vector3 newPos)

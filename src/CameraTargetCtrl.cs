@@ -18,8 +18,7 @@ public class CameraTargetCtrl : MonoBehaviour {
 			if(transform.position != newPos){
 				// The factor is deltaTime*2, slower than the marker's *3, so the orbit target
 				// trails behind it.
-				Vector3 tempPos = Vector3.Lerp(transform.position,newPos,Time.deltaTime*2);
-				transform.position = tempPos;
+				transform.position = Vector3.Lerp(transform.position,newPos,Time.deltaTime*2);
 			}
 		}
 	}
